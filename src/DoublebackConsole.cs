@@ -76,6 +76,18 @@ namespace Doubleback
 			}
 		}
 
+		/// <summary>
+		/// Runs the current task on mobjThread, logging its errors beside the config file with the
+		/// extension .log; its ThreadDone starts the next task.
+		/// </summary>
+		private static void ProcessCurrentTask()
+		{
+			mobjSync.Task = gobjSettings.Tasks[mintCurrentTask];
+			mobjSync.ErrorLog = System.IO.Path.ChangeExtension(gstrConfigFile, ".log");
+			mobjThread = new System.Threading.Thread(mobjSync.Synchronize);
+			mobjThread.Start();
+		}
+
 		private static void BackupStart()
 		{
 			mdtStartDateTime = Microsoft.VisualBasic.DateAndTime.Now;
