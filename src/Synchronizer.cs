@@ -26,7 +26,6 @@ namespace DoublebackSync
 		/// </summary>
 		public void Synchronize()
 		{
-			int intFileCount = 0;
 			int intFilesCopied = 0;
 			mintErrors = 0;
 			HashSet<string> objSourceFiles = null;
@@ -42,7 +41,6 @@ namespace DoublebackSync
 			{
 				foreach (string strFile in objSourceFiles)
 				{
-					intFileCount = checked(intFileCount + 1);
 					FileInfo objSource = new FileInfo(Path.Combine(Task.Source, strFile));
 					FileInfo objDestination = new FileInfo(Path.Combine(Task.Destination, strFile));
 					if (objDestination.Exists && objDestination.Length == objSource.Length && objDestination.LastWriteTimeUtc == objSource.LastWriteTimeUtc)
@@ -82,7 +80,7 @@ namespace DoublebackSync
 					}
 				}
 			}
-			ThreadDone?.Invoke(intFileCount, intFilesCopied, mintErrors);
+			ThreadDone?.Invoke(objSourceFiles == null ? 0 : objSourceFiles.Count, intFilesCopied, mintErrors);
 		}
 
 		private static HashSet<string> RelativeFiles(string strFolder)
