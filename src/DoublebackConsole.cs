@@ -45,16 +45,16 @@ namespace Doubleback
 			{
 				if (_mobjSync != null)
 				{
-					_mobjSync.ThreadDone -= objSync_ThreadDone;
+					_mobjSync.ThreadDone -= mobjSync_ThreadDone;
 					_mobjSync.DeleteFile -= mobjSync_DeleteFile;
-					_mobjSync.CopyFile -= objSync_CopyFile;
+					_mobjSync.CopyFile -= mobjSync_CopyFile;
 				}
 				_mobjSync = value;
 				if (_mobjSync != null)
 				{
-					_mobjSync.ThreadDone += objSync_ThreadDone;
+					_mobjSync.ThreadDone += mobjSync_ThreadDone;
 					_mobjSync.DeleteFile += mobjSync_DeleteFile;
-					_mobjSync.CopyFile += objSync_CopyFile;
+					_mobjSync.CopyFile += mobjSync_CopyFile;
 				}
 			}
 		}
@@ -122,7 +122,7 @@ namespace Doubleback
 			}
 		}
 
-		private static void objSync_CopyFile(string strFolder, string strFile)
+		private static void mobjSync_CopyFile(string strFolder, string strFile)
 		{
 			Console.WriteLine("Copying File: " + strFile);
 		}
@@ -136,7 +136,7 @@ namespace Doubleback
 		/// Each finished task adds its counts to the run totals and then starts the next task, so
 		/// the tasks run one after another and are chained through this event.
 		/// </summary>
-		private static void objSync_ThreadDone(int intFileCount, int intFilesCopied, int intErrors)
+		private static void mobjSync_ThreadDone(int intFileCount, int intFilesCopied, int intErrors)
 		{
 			mintErrors = checked(mintErrors + intErrors);
 			mintFilesAnalyzed = checked(mintFilesAnalyzed + intFileCount);
